@@ -18,8 +18,8 @@ namespace ingIOLib
         private const UInt32 CAPABILITIES_DATA_SIZE = 512;
         private const UInt32 IDENTIFIERS_DATA_SIZE = 256;
         private const UInt32 LICENSE_DATA_SIZE = 1024;
-        private const UInt32 FX_GET_DEVICE_CAPABILITIES = 31;
-        private const UInt32 FX_GET_DEVICE_IDENTITY = 41;
+        private const int FX_GET_DEVICE_CAPABILITIES = 31;
+        private const int FX_GET_DEVICE_IDENTITY = 41;
         private const int STATUS_BUFFER_TOO_SMALL = -20;
 
         /// <summary>
