@@ -41,6 +41,12 @@ namespace ingIOLib.Tests
                     Assert.Equal(IngotInterface.Error.DLL_NOT_FOUND, io.DLLLoadStatus);
                     Assert.Throws<DllNotFoundException>(() => io.GetConnectedDevice("MY11110001"));
                 }
+
+                using (var io = new UsbToPxiChassisIO(false, true, false))
+                {
+                    Assert.Equal("Status: good.", io.DLLLoadStatusMessage);
+                    Assert.Equal("MY11110001", io.GetConnectedDevice("MY11110001").Id);
+                }
             }
         }
 
