@@ -54,6 +54,12 @@ namespace ingIOLib.Tests
                 Assert.True(second.IsValid());
                 Assert.False(second.IsInitialized());
                 Assert.False(new UsbToPxiChassisHandle(null, @"\\?\USB#VID_0957&PID_1A01#MY5#{x}").IsValid());
+
+                // Windows may report the path in lower case
+                var lower = new UsbToPxiChassisHandle(null, path.ToLower());
+                Assert.Equal("MY33330003", lower.Id);
+                Assert.True(lower.IsValid() && lower.IsInitialized());
+                Assert.False(new UsbToPxiChassisHandle(null, @"\\?\usb#vid_0957&pid_17a0#my987654#{x}").IsValid());
             }
         }
 

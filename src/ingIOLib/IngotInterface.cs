@@ -154,11 +154,13 @@ namespace ingIOLib
             ingUpdateFW = new IngotHelpers.ingUpdateFWType(IngotHelpers.ingUpdateFWNoDLL);
             ingForceUpdateFW = new IngotHelpers.ingForceUpdateFWType(IngotHelpers.ingForceUpdateFWNoDLL);
             ingFWUpToDate = new IngotHelpers.ingFWUpToDateType(IngotHelpers.ingFWUpToDateNoDLL);
+            ingSetFWFileNames = new IngotHelpers.ingSetFWFileNamesType(IngotHelpers.ingSetFWFileNamesNoDLL);
+            ingGetFWFileNames = new IngotHelpers.ingGetFWFileNamesType(IngotHelpers.ingGetFWFileNamesNoDLL);
             ingStoreLicenseData = new IngotHelpers.ingStoreLicenseDataType(IngotHelpers.ingStoreLicenseDataNoDLL);
             ingGetLicenseData = new IngotHelpers.ingGetLicenseDataType(IngotHelpers.ingGetLicenseDataNoDLL);
             ingSetTrigger = new IngotHelpers.ingSetTriggerType(IngotHelpers.ingSetTriggerNoDLL);
             ingGetInternalTriggerStatus = new IngotHelpers.ingGetInternalTriggerStatusType(IngotHelpers.ingGetInternalTriggerStatusNoDLL);
-            ingGetInternalTriggerStatus = new IngotHelpers.ingGetInternalTriggerStatusType(IngotHelpers.ingGetInternalTriggerStatusNoDLL);
+            ingGetTriggerSettings = new IngotHelpers.ingGetTriggerSettingsType(IngotHelpers.ingGetTriggerSettingsNoDLL);
             ingSetFanSpeed = new IngotHelpers.ingSetFanSpeedType(IngotHelpers.ingSetFanSpeedNoDLL);
             ingGetFanSpeed = new IngotHelpers.ingGetFanSpeedType(IngotHelpers.ingGetFanSpeedNoDLL);
             ingGetFanCount = new IngotHelpers.ingGetFanCountType(IngotHelpers.ingGetFanCountNoDLL);
@@ -774,6 +776,12 @@ namespace ingIOLib
                     break;
                 case (int)Error.FPGA_NOT_RUNNING:
                     s = "FPGA code in backup mode.  Update FPGA FW.";
+                    break;
+                case (int)Error.CHASSIS_CONFIGURATION:
+                    s = "Chassis configuration.";
+                    break;
+                case (int)Error.DATA_BUFFER_TOO_SMALL:
+                    s = "Data buffer too small.";
                     break;
                 case (int)Error.DLL_FUNCTION_NOT_FOUND:
                     s = "DLL missing functionality.";

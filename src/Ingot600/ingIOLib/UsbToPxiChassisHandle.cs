@@ -25,7 +25,7 @@ namespace ingIOLib
 
             // Support legacy configuration
             if (PnPData != null &&
-                PnPData.IndexOf("#VID") == -1)
+                PnPData.IndexOf("#VID", StringComparison.OrdinalIgnoreCase) == -1)
             {
                 Id = PnPData.ToUpper();
                 m_bIsValid = true;
@@ -40,7 +40,7 @@ namespace ingIOLib
                 if (items.Length >= 3)
                 {
                     Id = items[2].ToUpper();
-                    IngotInterface.CheckChassisConfiguration(items[1], out m_bIsValid, out m_bIsInitialized);
+                    IngotInterface.CheckChassisConfiguration(items[1].ToUpper(), out m_bIsValid, out m_bIsInitialized);
                 }
             }
 
