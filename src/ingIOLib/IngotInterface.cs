@@ -695,7 +695,7 @@ namespace ingIOLib
                 for (UInt32 ii = 0; ii < NumSupportedChassis; ii++)
                 {
                     UInt32 PID = 0;
-                    ingGetSupportedChassisPID((uint)ii, out PID);
+                    ingGetSupportedChassisPID(ii, out PID);
                     s_supported_chassis.Add(new ChassisIdentification(10893u, PID));
                 }
             }
@@ -876,8 +876,7 @@ namespace ingIOLib
                    return;
 
             // Generate the filename with the PID of this process:
-            int p_id = Process.GetCurrentProcess().Id;
-            PID = p_id;
+            PID = Process.GetCurrentProcess().Id;
             LoggingFile = String.Format(@"C:\TEMP\IODLLLIB" + PID + "LOG.TXT");
         }
         public void LogString(string s)

@@ -17,10 +17,10 @@ namespace ingIOLib
         public delegate int ingGetDLLVersionType(out UInt32 Major, out UInt32 Minor, out UInt32 Build, out UInt32 Rev);
         public static int ingGetDLLVersionNoDLL(out UInt32 Major, out UInt32 Minor, out UInt32 Build, out UInt32 Rev)
         {
-            Major = (UInt32)0;
-            Minor = (UInt32)0;
-            Build = (UInt32)0;
-            Rev = (UInt32)0;
+            Major = 0;
+            Minor = 0;
+            Build = 0;
+            Rev = 0;
             return (-1000); // No DLL
         }
 
@@ -28,7 +28,7 @@ namespace ingIOLib
         public delegate int ingGetNumSupportedChassisType(out UInt32 numChassis);
         public static int ingGetNumSupportedChassisNoDLL(out UInt32 numChassis)
         {
-            numChassis = (UInt32)0;
+            numChassis = 0;
             return (-1000); // No DLL
         }
 
@@ -36,7 +36,7 @@ namespace ingIOLib
         public delegate int ingGetSupportedChassisPIDType(UInt32 index, out UInt32 PID);
         public static int ingGetSupportedChassisPIDNoDLL(UInt32 index, out UInt32 PID)
         {
-            PID = (UInt32)0;
+            PID = 0;
             return (-1000); // No DLL
         }
 
@@ -44,7 +44,7 @@ namespace ingIOLib
         public delegate int ingSearchForAttachedChassisType(out UInt32 numChassis);
         public static int ingSearchForAttachedChassisNoDLL(out UInt32 numChassis)
         {
-            numChassis = (UInt32)0;
+            numChassis = 0;
             return (-1000); // No DLL
         }
 
@@ -68,7 +68,7 @@ namespace ingIOLib
         public delegate int ingGetNumPXIModulesType(StringBuilder chassisUniqueID, out UInt32 NumPXIModules);
         public static int ingGetNumPXIModulesNoDLL(StringBuilder chassisUniqueID, out UInt32 NumPXIModules)
         {
-            NumPXIModules = (UInt32)0;
+            NumPXIModules = 0;
             return (-1000); // No DLL
         }
 
@@ -95,7 +95,7 @@ namespace ingIOLib
         public delegate int ingReadAddressType(StringBuilder chassisUniqueID, UInt32 address, out UInt32 data);
         public static int ingReadAddressNoDLL(StringBuilder chassisUniqueID, UInt32 address, out UInt32 data)
         {
-            data = (UInt32)0;
+            data = 0;
             return (-1000); // No DLL
         }
 
@@ -387,7 +387,7 @@ namespace ingIOLib
         public delegate int ingGetFanCountType(StringBuilder chassisUniqueID, out UInt32 fanCount);
         public static int ingGetFanCountNoDLL(StringBuilder chassisUniqueID, out UInt32 fanCount)
         {
-            fanCount = (UInt32)0;
+            fanCount = 0;
             return (-1000); // No DLL
         }
 
@@ -402,7 +402,7 @@ namespace ingIOLib
         public delegate int ingGetFanPositionRegisterType(StringBuilder pChassisUniqueID, out UInt32 FanPositionRegister);
         public static int ingGetFanPositionRegisterNoDLL(StringBuilder pChassisUniqueID, out UInt32 FanPositionRegister)
         {
-            FanPositionRegister = (UInt32)0;
+            FanPositionRegister = 0;
             return (-1000); // No DLL
         }
 
@@ -419,7 +419,7 @@ namespace ingIOLib
         public delegate int ingGet10MHzReferenceStatusType(StringBuilder chassisUniqueID, out UInt32 status);
         public static int ingGet10MHzReferenceStatusNoDLL(StringBuilder chassisUniqueID, out UInt32 status)
         {
-            status = (UInt32)0;
+            status = 0;
             return (-1000); // No DLL
         }
 
@@ -427,7 +427,7 @@ namespace ingIOLib
         public delegate int ingGetHardwareStatusType(StringBuilder chassisUniqueID, out UInt64 status);
         public static int ingGetHardwareStatusNoDLL(StringBuilder chassisUniqueID, out UInt64 status)
         {
-            status = (UInt64)0;
+            status = 0;
             return (-1000); // No DLL
         }
 

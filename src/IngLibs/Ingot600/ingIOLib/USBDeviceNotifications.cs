@@ -65,15 +65,15 @@ namespace ingIOLib
             }
 
             var eventMessage = (MessageDeviceChange)message.WParam.ToInt32();
-            Keysight.Ccl.Licensing.Api.Device.DeviceChange change;
+            DeviceChange change;
             switch (eventMessage)
             {
                 case MessageDeviceChange.DeviceArrival:
-                    change = Keysight.Ccl.Licensing.Api.Device.DeviceChange.Connected;
+                    change = DeviceChange.Connected;
                     break;
 
                 case MessageDeviceChange.DeviceRemoveComplete:
-                    change = Keysight.Ccl.Licensing.Api.Device.DeviceChange.Disconnected;
+                    change = DeviceChange.Disconnected;
                     break;
 
                 default:
@@ -175,7 +175,7 @@ namespace ingIOLib
 
                 var param = new CreateParams
                 {
-                    Caption = $"{process.ProcessName}-{System.Diagnostics.Process.GetCurrentProcess().Id}-{nameof(UsbEventListener)}",
+                    Caption = $"{process.ProcessName}-{process.Id}-{nameof(UsbEventListener)}",
                     Parent = HwndMessage
                 };
                 this.CreateHandle(param);

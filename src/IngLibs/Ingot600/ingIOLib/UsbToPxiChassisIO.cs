@@ -275,9 +275,7 @@ namespace ingIOLib
 
                 Array.Copy(tmp, data, tmp.Length);
 
-                int error = 0;
-
-                error = IODLL.ingChassisFx(ehandle.ToStringBuilder(), 
+                int error = IODLL.ingChassisFx(ehandle.ToStringBuilder(), 
                     FX_GET_DEVICE_IDENTITY, 
                     data,
                     out len);
@@ -585,9 +583,7 @@ namespace ingIOLib
         /// <param name="e"></param>
         private void HandleError(int e)
         {
-            IngotInterface.Error type = (IngotInterface.Error)e;
-
-            switch (type)
+            switch ((IngotInterface.Error)e)
             {
                 case IngotInterface.Error.CHASSIS_NOT_FOUND:
                     IODLL.LogString("Throwing ArgumentException due to chassis not found.");
