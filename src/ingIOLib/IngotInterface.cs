@@ -696,7 +696,7 @@ namespace ingIOLib
                 {
                     UInt32 PID = 0;
                     ingGetSupportedChassisPID(ii, out PID);
-                    s_supported_chassis.Add(new ChassisIdentification(10893u, PID));
+                    s_supported_chassis.Add(new ChassisIdentification(0x2A8D, PID));
                 }
             }
 

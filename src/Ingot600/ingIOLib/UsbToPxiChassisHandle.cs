@@ -44,7 +44,7 @@ namespace ingIOLib
                 }
             }
 
-            chassis_sb = new StringBuilder(Id, 17);
+            chassis_sb = new StringBuilder(Id, (int)IngotInterface.StringSize.UNIQUE_ID);
         }
 
         public bool IsValid() { return m_bIsValid; }

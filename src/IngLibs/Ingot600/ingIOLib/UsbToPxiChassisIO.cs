@@ -20,7 +20,7 @@ namespace ingIOLib
         private const UInt32 LICENSE_DATA_SIZE = 1024;
         private const int FX_GET_DEVICE_CAPABILITIES = 31;
         private const int FX_GET_DEVICE_IDENTITY = 41;
-        private const int STATUS_BUFFER_TOO_SMALL = -20;
+        private const int STATUS_BUFFER_TOO_SMALL = (int)IngotInterface.Error.DATA_BUFFER_TOO_SMALL;
 
         /// <summary>
         /// Error, success, or warning codes.
@@ -39,11 +39,11 @@ namespace ingIOLib
 
         readonly List<string> chassis_list = new List<string>();
 
-        StringBuilder m_tmp_vendor_sb = new StringBuilder("", 256);
-        StringBuilder m_tmp_model_sb = new StringBuilder("", 32);
+        StringBuilder m_tmp_vendor_sb = new StringBuilder("", (int)IngotInterface.StringSize.VENDOR_NAME);
+        StringBuilder m_tmp_model_sb = new StringBuilder("", (int)IngotInterface.StringSize.MODEL_NUMBER);
         StringBuilder m_tmp_mannumber_sb = new StringBuilder("", 32);
-        StringBuilder m_tmp_sn_sb = new StringBuilder("", 32);
-        StringBuilder m_tmp_path_sb = new StringBuilder("", 2048);
+        StringBuilder m_tmp_sn_sb = new StringBuilder("", (int)IngotInterface.StringSize.SERIAL_NUMBER);
+        StringBuilder m_tmp_path_sb = new StringBuilder("", (int)IngotInterface.StringSize.DEVICE_PATH);
 
         #region Public
 
@@ -539,7 +539,7 @@ namespace ingIOLib
                     break;
 
                 default:
-                    if (DLLLoadStatus == 0)
+                    if (DLLLoadStatus == IngotInterface.Error.NONE)
                         DLLLoadStatusMessage = "Status: good.";
                     else
                         DLLLoadStatusMessage = string.Format("Error: unknown error code {0}", (int)DLLLoadStatus);
