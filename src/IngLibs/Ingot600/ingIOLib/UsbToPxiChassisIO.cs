@@ -74,12 +74,12 @@ namespace ingIOLib
             private EventHandler<DeviceChangeEventArgs> handler;
             private bool m_bChassisInitialized;
 
-            public EventInfo(UsbToPxiChassisIO io, DeviceChangeEventArgs args, EventHandler<DeviceChangeEventArgs> handler, bool chassisInitiailed)
+            public EventInfo(UsbToPxiChassisIO io, DeviceChangeEventArgs args, EventHandler<DeviceChangeEventArgs> handler, bool chassisInitialized)
             {
                 this.io = io;
                 this.args = args;
                 this.handler = handler;
-                this.m_bChassisInitialized = chassisInitiailed;
+                this.m_bChassisInitialized = chassisInitialized;
             }
 
             public void Notify()
@@ -93,7 +93,7 @@ namespace ingIOLib
             }
         }
 
-        private ConcurrentQueue<EventInfo> s_handle_queue = new ConcurrentQueue<EventInfo>();
+        private ConcurrentQueue<EventInfo> event_queue = new ConcurrentQueue<EventInfo>();
         private AutoResetEvent wake_thread = new AutoResetEvent(false);
         private Thread notifier_thread;
         private bool stop_notify_thread;
@@ -235,21 +235,21 @@ namespace ingIOLib
             return ans;
         }
 
-        private byte[] Encode(byte[] sessioniNonce)
+        private byte[] Encode(byte[] sessionNonce)
         {
             byte[] tmp = null;
 
             // Encoded as a 16-bit length followed by the nonce bytes; a missing nonce is encoded as length -1
-            if (sessioniNonce == null)
+            if (sessionNonce == null)
             {
                 tmp = BitConverter.GetBytes((short)-1);
             }
             else
             {
-                short n = (short)sessioniNonce.Length;
+                short n = (short)sessionNonce.Length;
                 tmp = new byte[2 + n];
                 BitConverter.GetBytes(n).CopyTo(tmp, 0);
-                sessioniNonce.CopyTo(tmp, 2);
+                sessionNonce.CopyTo(tmp, 2);
             }
 
             return tmp;
@@ -476,7 +476,7 @@ namespace ingIOLib
 
             var chassis = (UsbToPxiChassisHandle)handle;
 
-            s_handle_queue.Enqueue(new EventInfo(this, new DeviceChangeEventArgs(handle, change), DeviceChanged, chassis.IsInitialized()));
+            event_queue.Enqueue(new EventInfo(this, new DeviceChangeEventArgs(handle, change), DeviceChanged, chassis.IsInitialized()));
             wake_thread.Set();
         }
         #endregion
@@ -612,23 +612,23 @@ namespace ingIOLib
         {
             Thread.CurrentThread.Name = "Notifier";
 
-            UsbToPxiChassisIO install = obj as UsbToPxiChassisIO;
+            UsbToPxiChassisIO io = obj as UsbToPxiChassisIO;
 
-            while (install != null)
+            while (io != null)
             {
-                install.wake_thread.WaitOne();
+                io.wake_thread.WaitOne();
 
-                while (!install.stop_notify_thread && install.s_handle_queue.Count > 0)
+                while (!io.stop_notify_thread && io.event_queue.Count > 0)
                 {
                     EventInfo info;
 
-                    if (install.s_handle_queue.TryDequeue(out info))
+                    if (io.event_queue.TryDequeue(out info))
                     {
                         info.Notify();
                     }
                 }
 
-                if (install.stop_notify_thread)
+                if (io.stop_notify_thread)
                 {
                     break;
                 }
